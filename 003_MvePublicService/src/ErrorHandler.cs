@@ -26,7 +26,7 @@ namespace MvePublicService
         /// <summary>
         /// AddLineBreak writes one extra blank line after the message in Console and File modes.
         /// </summary>
-        internal static void LogMessage(string Message, bool AddLineBreak)
+        internal static void LogMessage(string Message, bool AddLineBreak = false)
         {
             // An empty message throws rather than logging, so callers must never pass an empty
             // exception message.

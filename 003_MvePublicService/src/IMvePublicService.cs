@@ -6,6 +6,8 @@ namespace MvePublicService
     /// <summary>
     /// Session mode Required makes WCF reject bindings that cannot carry a session. Users are still
     /// identified by the Guid each call passes, not by the channel session.
+    /// Every operation except LogOn takes the Guid session id that LogOn returned, named userId
+    /// here.
     /// </summary>
     [ServiceContract(SessionMode = SessionMode.Required)]
     public interface IMvePublicService
@@ -13,9 +15,13 @@ namespace MvePublicService
         #region Sessions Methods
         /// <summary>
         /// Returns Guid.Empty on any failure; every other operation expects the Guid returned here.
+        /// The returned Guid is the session id that the other operations expect.
         /// </summary>
         [OperationContract]
         Guid LogOn(String logonId, String password);
+        /// <summary>
+        /// This returns false when the session id is not currently registered.
+        /// </summary>
         [OperationContract]
         Boolean LogOff(Guid userId);
         #endregion

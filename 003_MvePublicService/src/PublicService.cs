@@ -60,7 +60,7 @@ namespace MvePublicService
                 //Open our connection to the database for the logging on process and for the registration process.
                 connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
 
-                if (UserManager.VerifyUserCredentials(logonId, password, out userDbId, connection))
+                if (UserManager.VerifyUserCredentials(logonId, password, ref userDbId, connection))
                 {
                     if (userDbId != null)
                     {
@@ -291,7 +291,7 @@ namespace MvePublicService
                     Int32? userDbId = null;
                     // If the lookup yields null, no connection is opened and the result stays
                     // empty, the same as a rejected session.
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
 
                     if (userDbId != null)
                     {
@@ -341,7 +341,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -389,7 +389,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -436,7 +436,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -487,7 +487,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -534,7 +534,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -584,7 +584,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -631,7 +631,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -679,7 +679,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -819,7 +819,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
@@ -866,7 +866,7 @@ namespace MvePublicService
                 if (UserManager.VerifyLoggedInUserRecord(userId))
                 {
                     Int32? userDbId = null;
-                    UserManager.GetUserDbIdFromUserServiceId(userId, out userDbId);
+                    UserManager.GetUserDbIdFromUserServiceId(userId, ref userDbId);
                     if (userDbId != null)
                     {
                         connection = DBConnectionHandler.OpenDBConnection(GetDBConnectionString());
