@@ -19,15 +19,16 @@ namespace MveTests
             };
             using (var process = Process.Start(info))
             {
+                // Both the ready lines and the error lines end on a line that asks for Enter.
                 var output = "";
                 string line;
-                while ((line = process.StandardOutput.ReadLine()) != null && line != "Press <ENTER> to terminate the Service.")
+                do
                 {
+                    line = process.StandardOutput.ReadLine();
                     output += line + "\n";
-                }
-                Assert.Contains("The Service is ready.", output);
-                Assert.NotNull(line);
+                } while (line != null && !line.StartsWith("Press"));
                 process.StandardInput.WriteLine();
+                Assert.Contains("The Service is ready.", output);
                 Assert.True(process.WaitForExit(30000), "the service did not stop on Enter");
                 Assert.Equal(0, process.ExitCode);
             }
