@@ -214,8 +214,10 @@ namespace SqlServerStandIn
                 }
                 return OutcomeReply(outcome);
             }
-            catch (Exception e) when (e is SqlError || e is Microsoft.Data.Sqlite.SqliteException || e is NotSupportedException || e is FormatException)
+            catch (Exception e)
             {
+                // Whatever made the request fail goes back as an error, which SqlClient throws
+                // as SqlException.
                 return Error(e.Message, 0xFE);
             }
         }
