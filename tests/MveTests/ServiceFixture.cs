@@ -109,9 +109,8 @@ namespace MveTests
 
         public void Dispose()
         {
-            host.Close();
-            database.Kill();
-            database.WaitForExit();
+            StopService();
+            StopDatabase();
             File.Delete(databaseFile);
         }
 
