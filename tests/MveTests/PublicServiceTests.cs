@@ -135,7 +135,7 @@ namespace MveTests
         public void SavedMapIsLoadedBackAndReplacedBySaving()
         {
             Guid bob = LogOn("bob");
-            string map = "<map>" + string.Concat(Enumerable.Repeat("<group><title>parent</title></group>", 200)) + "</map>";
+            string map = "<map>" + string.Concat(Enumerable.Repeat("<group><title>parent</title></group>", 500)) + "</map>";
             Assert.True(ServiceFixture.Call(c => c.SaveMap(bob, "<map />")));
             Assert.True(ServiceFixture.Call(c => c.SaveMap(bob, map)));
             Assert.Equal(map, ServiceFixture.Call(c => c.LoadMap(bob)));
