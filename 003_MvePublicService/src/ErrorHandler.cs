@@ -40,11 +40,11 @@ namespace MvePublicService
 
             try
             {
-                //As the StackFrame is being created we need to go 2 frames up to get information
+                //Frame 0 is this method, so we need to go 1 frame up to get information
                 //  about the calling method.
                 //If the calling method was called from the constructor (STATIC constructor in my
                 //  case at least) then one of the StackFrames will be null.
-                StackFrame oFrame = new StackFrame(2, true);
+                StackFrame oFrame = new StackFrame(1, true);
 
                 //Get the name of the method the logging failure occured in.
                 MethodName = oFrame.GetMethod().Name;
@@ -111,6 +111,11 @@ namespace MvePublicService
                         LogMessage(Properties.Resources.WriteToLogFileFailed + ex.Message, true);
                     }
                     catch (System.Security.SecurityException ex)
+                    {
+                        LoggingMode = ErrorLoggingModes.Console;
+                        LogMessage(Properties.Resources.WriteToLogFileFailed + ex.Message, true);
+                    }
+                    catch (UnauthorizedAccessException ex)
                     {
                         LoggingMode = ErrorLoggingModes.Console;
                         LogMessage(Properties.Resources.WriteToLogFileFailed + ex.Message, true);

@@ -31,7 +31,7 @@ namespace MvePublicService
 
         /// <summary>
         /// This holds the in-memory sessions keyed by the Guid returned from LogOn. They are lost
-        /// when the process ends. Access is not locked.
+        /// when the process ends. Every access locks it, since requests run in parallel.
         /// </summary>
         internal static Dictionary<Guid, UserDataObject> _loggedInUsers = new Dictionary<Guid,UserDataObject>();
 
@@ -122,7 +122,10 @@ namespace MvePublicService
             try
             {
                 // An unknown session id is logged and leaves userDbId as it was.
-                userDbId = _loggedInUsers[userServiceId].userDbId;
+                lock (_loggedInUsers)
+                {
+                    userDbId = _loggedInUsers[userServiceId].userDbId;
+                }
             }
             catch (KeyNotFoundException ex)
             {
@@ -141,21 +144,24 @@ namespace MvePublicService
                     ValidLoginPeriodInHours = 12;
                 }
 
-                if (_loggedInUsers.ContainsKey(userServiceId))
+                lock (_loggedInUsers)
                 {
-                    //Make sure the user is still logged in and using a valid session ID
-                    if (_loggedInUsers[userServiceId].userLogonTimestamp.AddHours(ValidLoginPeriodInHours).CompareTo(DateTime.Now) >= 0)
+                    if (_loggedInUsers.ContainsKey(userServiceId))
                     {
-                        return true;
+                        //Make sure the user is still logged in and using a valid session ID
+                        if (_loggedInUsers[userServiceId].userLogonTimestamp.AddHours(ValidLoginPeriodInHours).CompareTo(DateTime.Now) >= 0)
+                        {
+                            return true;
+                        }
+                        else
+                        {
+                            return false;
+                        }
                     }
                     else
                     {
                         return false;
                     }
-                }
-                else
-                {
-                    return false;
                 }
             }
             catch (NullReferenceException ex)
@@ -185,21 +191,24 @@ namespace MvePublicService
 
             Guid newServiceId = Guid.NewGuid();
             int genAttempts = 0;
-            //Create an ID, make sure there is not an existing one, try 100 times
-            while (_loggedInUsers.ContainsKey(newServiceId))
+            lock (_loggedInUsers)
             {
-                // If every regeneration still collides, the loop stops after 100 retries and the
-                // Add below throws ArgumentException for the duplicate key.
-                if (genAttempts >= 100)
+                //Create an ID, make sure there is not an existing one, try 100 times
+                while (_loggedInUsers.ContainsKey(newServiceId))
                 {
-                    break;
+                    // If every regeneration still collides, the loop stops after 100 retries and the
+                    // Add below throws ArgumentException for the duplicate key.
+                    if (genAttempts >= 100)
+                    {
+                        break;
+                    }
+                    newServiceId = Guid.NewGuid();
+                    genAttempts++;
                 }
-                newServiceId = Guid.NewGuid();
-                genAttempts++;
-            }
-            loginInfo.userServiceId = newServiceId;
+                loginInfo.userServiceId = newServiceId;
 
-            _loggedInUsers.Add(loginInfo.userServiceId, loginInfo);
+                _loggedInUsers.Add(loginInfo.userServiceId, loginInfo);
+            }
 
             return loginInfo.userServiceId;
         }
@@ -211,15 +220,18 @@ namespace MvePublicService
         /// <returns>Returns true or false if the service id is found in the collection.</returns>
         public static bool RegisterUserLogoff(Guid userServiceId)
         {
-            if (_loggedInUsers.ContainsKey(userServiceId))
+            lock (_loggedInUsers)
             {
-                // After removal, VerifyLoggedInUserRecord returns false for this id.
-                _loggedInUsers.Remove(userServiceId);
-                return true;
-            }
-            else
-            {
-                return false;
+                if (_loggedInUsers.ContainsKey(userServiceId))
+                {
+                    // After removal, VerifyLoggedInUserRecord returns false for this id.
+                    _loggedInUsers.Remove(userServiceId);
+                    return true;
+                }
+                else
+                {
+                    return false;
+                }
             }
         }
 

@@ -19,11 +19,15 @@ namespace MvePublicService.IdeBasketOperations
 
             try
             {
+                // A keyword longer than the VarChar(64) parameter is refused, not cut to fit.
+                if (keyword.Length > 64)
+                {
+                    return false;
+                }
                 sqlCommand.Connection = connection;
                 sqlCommand.CommandType = CommandType.StoredProcedure;
                 sqlCommand.CommandText = "AddIdeaBasketKeyword";
                 sqlCommand.Parameters.Add("userId", SqlDbType.Int).Value = userDbId;
-                // Values longer than 64 characters are cut to fit the VarChar(64) parameter size.
                 sqlCommand.Parameters.Add("keyword", SqlDbType.VarChar, 64).Value = keyword;
                 
                 // Receives the procedure's RETURN value after ExecuteNonQuery. It is read only

@@ -243,6 +243,11 @@ namespace MvePublicService.KeywordOperations
 
             try
             {
+                // A keyword longer than the 64-character parameter is refused, not cut to fit.
+                if (keyword.Length > 64)
+                {
+                    return false;
+                }
                 sqlCommand.Connection = connection;
                 sqlCommand.CommandType = CommandType.StoredProcedure;
                 sqlCommand.CommandText = "AddSegmentKeyword";

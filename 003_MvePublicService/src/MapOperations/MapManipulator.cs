@@ -217,6 +217,12 @@ namespace MvePublicService.MapOperations
                 ErrorHandler.LogMessage(ice.Message, false);
                 isSuccessful = false;
             }
+            catch (SqlException se)
+            {
+                //Log error and return false.
+                ErrorHandler.LogMessage(se.Message, false);
+                isSuccessful = false;
+            }
             finally
             {
                 command.Dispose();
