@@ -31,13 +31,14 @@ namespace MeetCommon.Service
         /// <returns>true is the logon was successful, false if the logon failed</returns>
         public bool Logon(string logonId, string password)
         {
-            // Every remote call uses a new service client that is closed only on the success path;
-            // if the call throws, Close is skipped and the exception is wrapped and rethrown.
+            // Every remote call uses a new service client that is closed on the success path; if
+            // the call throws, the client is aborted and the exception is wrapped and rethrown.
+            MvePublicServiceClient myService = null;
             try
             {
                 bool retvalue = false;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 // The session id is overwritten even when the logon fails, so a rejected logon
                 // leaves Guid.Empty in place and later calls run under that id.
                 _currentUserServiceId = myService.LogOn(logonId, password);
@@ -54,6 +55,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 // The message box is shown before the wrapping exception is thrown, so the caller
                 // still has to handle that exception after the user closes the box.
                 System.Windows.MessageBox.Show(ex.Message, "Login failed");
@@ -89,12 +91,13 @@ namespace MeetCommon.Service
         /// <returns></returns>
         public XmlDocument Clip(int clipId)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 XmlDocument retVal = new XmlDocument();
                 string returnMessage = string.Empty;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 returnMessage = myService.Clip(_currentUserServiceId, clipId);
                 myService.Close();
 
@@ -112,6 +115,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_GetClipFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -123,12 +127,13 @@ namespace MeetCommon.Service
         /// <returns></returns>
         public XmlDocument ClipBySegmentId(int segmentId)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 XmlDocument retVal = new XmlDocument();
                 string returnMessage = string.Empty;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 returnMessage = myService.ClipBySegmentId(_currentUserServiceId, segmentId);
                 myService.Close();
 
@@ -143,6 +148,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_GetClipBySegmentIdFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -154,12 +160,13 @@ namespace MeetCommon.Service
         /// <returns></returns>
         public XmlDocument QuerySegmentByKeyword(string keyword)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 XmlDocument retVal = new XmlDocument();
                 string returnMessage = string.Empty;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 returnMessage = myService.QuerySegmentByKeyword(_currentUserServiceId, keyword);
                 myService.Close();
 
@@ -172,6 +179,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_SearchSegmentByKeywordFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -182,12 +190,13 @@ namespace MeetCommon.Service
         /// <returns></returns>
         public XmlDocument QueryKeywords()
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 XmlDocument retVal = new XmlDocument();
                 string returnMessage = string.Empty;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 returnMessage = myService.QueryKeywords(_currentUserServiceId);
                 myService.Close();
 
@@ -203,6 +212,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_GetKeywordsFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -215,11 +225,12 @@ namespace MeetCommon.Service
         /// <returns>True if successful, false otherwise</returns>
         public bool AddKeywordToSegment(int segmentId, string keyword)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 bool retVal = false;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 // The server's boolean is passed back unchanged. false means the server refused,
                 // while a transport failure throws instead.
                 retVal = myService.AddKeywordToSegment(_currentUserServiceId, segmentId, keyword);
@@ -229,6 +240,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_AddSegmentKeywordFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -240,11 +252,12 @@ namespace MeetCommon.Service
         /// <returns>True if successful, false otherwise</returns>
         public bool DeleteKeyword(int keywordId)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 bool retVal = false;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 // The keyword is removed by its id and not by its text, unlike
                 // DeleteIdeaBasketKeyword.
                 retVal = myService.DeleteKeyword(_currentUserServiceId, keywordId);
@@ -254,6 +267,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_DeleteKeywordFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -265,11 +279,12 @@ namespace MeetCommon.Service
         /// <returns>True if successful, false otherwise</returns>
         public bool AddKeywordToIdeaBasket(string keyword)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 bool retVal = false;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 retVal = myService.AddKeywordToIdeaBasket(_currentUserServiceId, keyword);
                 myService.Close();
 
@@ -277,6 +292,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_AddBasketKeywordFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -288,11 +304,12 @@ namespace MeetCommon.Service
         /// <returns>True if successful, false otherwise</returns>
         public bool DeleteIdeaBasketKeyword(string keyword)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 bool retVal = false;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 // Idea-basket entries are removed by their keyword text, since no id is passed.
                 retVal = myService.DeleteIdeaBasketKeyword(_currentUserServiceId, keyword);
                 myService.Close();
@@ -301,6 +318,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_DeleteBasketKeywordFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -311,12 +329,13 @@ namespace MeetCommon.Service
         /// <returns></returns>
         public XmlDocument QueryBookmarks()
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 XmlDocument retVal = new XmlDocument();
                 string returnMessage = string.Empty;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 returnMessage = myService.QueryBookmarks(_currentUserServiceId);
                 myService.Close();
 
@@ -332,6 +351,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_GetBookmarksFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -343,11 +363,12 @@ namespace MeetCommon.Service
         /// <returns>True if successful, false otherwise</returns>
         public bool AddBookmark(int segmentId)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 bool retVal = false;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 // The segment id alone picks the bookmark, so adding and deleting both use the
                 // same key.
                 retVal = myService.AddBookmark(_currentUserServiceId, segmentId);
@@ -357,6 +378,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_AddBookmarkFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -368,11 +390,12 @@ namespace MeetCommon.Service
         /// <returns>True if successful, false otherwise</returns>
         public bool DeleteBookmark(int segmentId)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 bool retVal = false;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 retVal = myService.DeleteBookmark(_currentUserServiceId, segmentId);
                 myService.Close();
 
@@ -380,6 +403,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_DeleteBookmarkFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -391,12 +415,13 @@ namespace MeetCommon.Service
         /// <returns>document containing the relations</returns>
         public XmlDocument GetRelations(int segmentId)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 XmlDocument retVal = new XmlDocument();
                 string returnMessage = string.Empty;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 returnMessage = myService.GetRelations(_currentUserServiceId, segmentId);
                 myService.Close();
 
@@ -412,6 +437,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_GetRelationsFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -423,12 +449,13 @@ namespace MeetCommon.Service
         /// <returns></returns>
         public XmlDocument RelatedSegments(int segmentId)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 XmlDocument retVal = new XmlDocument();
                 string returnMessage = string.Empty;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 returnMessage = myService.RelatedSegments(_currentUserServiceId, segmentId);
                 myService.Close();
 
@@ -444,6 +471,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_GetRelatedSegmentsFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -455,11 +483,12 @@ namespace MeetCommon.Service
         /// <returns></returns>
         public bool SaveMap(string map)
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 bool retVal = false;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 // The map text is sent as it is, and nothing here checks that it is XML.
                 retVal = myService.SaveMap(_currentUserServiceId, map);
                 myService.Close();
@@ -468,6 +497,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_SaveMapFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -478,11 +508,12 @@ namespace MeetCommon.Service
         /// <returns></returns>
         public string LoadMap()
         {
+            MvePublicServiceClient myService = null;
             try
             {
                 string strmap = string.Empty;
 
-                MvePublicServiceClient myService = new MvePublicServiceClient();
+                myService = new MvePublicServiceClient();
                 strmap = myService.LoadMap(_currentUserServiceId);
                 myService.Close();
 
@@ -497,6 +528,7 @@ namespace MeetCommon.Service
             }
             catch (Exception ex)
             {
+                AbortService(myService);
                 throw GetNetworkOperationException(Resources.Msg_LoadMapFailed, Resources.MsgT_OperationFailed, ex);
             }
         }
@@ -515,6 +547,25 @@ namespace MeetCommon.Service
         {
             MVENetworkOperationException mveNetworkOpEx = new MVENetworkOperationException(Title + "\n\n" + Message, InnerException);
             return mveNetworkOpEx;
+        }
+
+        /// <summary>
+        /// Aborts the service client of a failed call, so its channel does not stay open. Under Mono,
+        /// Abort makes the channel first when the call failed before it was made (the service could
+        /// not be reached), and that throws again; the call's own exception is the one reported.
+        /// </summary>
+        private static void AbortService(MvePublicServiceClient myService)
+        {
+            try
+            {
+                if (myService != null)
+                {
+                    myService.Abort();
+                }
+            }
+            catch (Exception)
+            {
+            }
         }
 
         #endregion

@@ -156,9 +156,9 @@ namespace MeetCommon.Service
         {
             List<string> lParameters = new List<string>();
 
-            // The map is not URL-encoded although the body is sent as form-urlencoded, so
-            // characters such as & or = in it change the posted fields.
-            lParameters.Add("data=" + map);
+            // The map is URL-encoded, as the form-urlencoded body needs, so characters such as &
+            // or = in it stay part of the data field.
+            lParameters.Add("data=" + HttpUtility.UrlEncode(map));
             XmlDocument xmlReslt = ExecuteCommand(string.Format("/mve/savemap/{0}", UserID), lParameters.ToArray());
             // Any XML response counts as success; the status element is not checked here.
             if (xmlReslt == null)
@@ -259,17 +259,19 @@ namespace MeetCommon.Service
             WebClient lProxyService ; 
             byte[] lPostData;
             try {
-                lProxyService = new WebClient();
-                lProxyService.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
+                using (lProxyService = new WebClient())
+                {
+                    lProxyService.Headers.Add("Content-Type", "application/x-www-form-urlencoded");
 
-                if (!string.IsNullOrEmpty(postParam))
-                {
-                    lPostData = Encoding.UTF8.GetBytes(postParam);
-                    lResponseBin = lProxyService.UploadData(lServerPath, "POST", lPostData);
-                }
-                else
-                {
-                    lResponseBin = lProxyService.DownloadData(lServerPath);
+                    if (!string.IsNullOrEmpty(postParam))
+                    {
+                        lPostData = Encoding.UTF8.GetBytes(postParam);
+                        lResponseBin = lProxyService.UploadData(lServerPath, "POST", lPostData);
+                    }
+                    else
+                    {
+                        lResponseBin = lProxyService.DownloadData(lServerPath);
+                    }
                 }
             } catch (WebException exc)
             {

@@ -69,10 +69,10 @@ namespace MeetCommon.Tools {
 
             int nRelation = int.Parse(list[0]["relation"].InnerText);
 
-            // Relation values are shifted by one so relation 0 does not reuse the selected colour;
-            // with ten colours relation 9 wraps to index 0, and a negative relation gives a
-            // negative index that throws.
-            return relationColors[(nRelation+1) % relationColors.Length];
+            // Relation values are shifted by one so no relation reuses the selected colour; they
+            // wrap over the other nine colours. A relation of -1 gets the first colour, and a lower
+            // one gives a negative index that throws.
+            return relationColors[nRelation % (relationColors.Length - 1) + 1];
 
         }
 
