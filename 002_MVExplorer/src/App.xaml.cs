@@ -160,6 +160,12 @@ namespace MVExplorer
                 string message = e.Message;
                 Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OneArgDelegate(LogonFailed), message);
             }
+            catch (Exception e)
+            {
+                // Any other failure, such as saving the user name, is shown the same way; the
+                // worker's exception would otherwise be lost with the logon window still disabled.
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new OneArgDelegate(LogonFailed), e.Message);
+            }
         }
         void CloseLogon()
         {

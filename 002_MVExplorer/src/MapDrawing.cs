@@ -65,7 +65,7 @@ namespace MVExplorer
         /// <returns>クローン</returns>
         public MapDrawing clone()
         {
-            return new MapDrawing(elements);
+            return new MapDrawing(new List<UIElement>(elements));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml;
 
 namespace MVExplorer.Components
@@ -44,14 +45,13 @@ namespace MVExplorer.Components
             attrValue = GetXmlElementVal(node, "start_time");
             if (attrValue != null && attrValue != "")
             {
-                // Parsing follows the thread's current culture, which App may set from UICulture,
-                // so the decimal separator must match that culture.
-                timeStart = double.Parse(attrValue);
+                // The server writes times with a dot, whatever culture App sets from UICulture.
+                timeStart = double.Parse(attrValue, CultureInfo.InvariantCulture);
             }
             attrValue = GetXmlElementVal(node, "end_time");
             if (attrValue != null && attrValue != "")
             {
-                timeEnd = double.Parse(attrValue);
+                timeEnd = double.Parse(attrValue, CultureInfo.InvariantCulture);
             }
         }
         /// <summary>

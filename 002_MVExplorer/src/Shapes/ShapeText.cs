@@ -78,7 +78,7 @@ namespace MVExplorer.Shapes
         {
             TextBox tb = new TextBox();
 
-            tb.Height = 16;
+            tb.Width = 16;
             tb.Height = 20;
 
             tb.FontSize = 20;
