@@ -66,8 +66,7 @@ namespace MvePublicService
                     {
                         // Converting from Int32? cannot fail here because the null case is handled
                         // by the else branch.
-                        var workingUserId = (Int32)userDbId;//Must cast to a non-nullable type for subsequent method calls.
-                        userGUID = UserManager.RegisterUserLogin(logonId, workingUserId);
+                        userGUID = UserManager.RegisterUserLogin(logonId, (Int32)userDbId);
                     }
                     else
                     {

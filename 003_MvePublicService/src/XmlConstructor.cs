@@ -118,13 +118,13 @@ namespace MvePublicService
             descriptionElement.InnerText = segment.Description;
             segmentElement.AppendChild(descriptionElement);
 
-            var timecodeElement = document.CreateElement("onair_date");
-            timecodeElement.InnerText = clipOnAirDate.ToString("yyyy'-'MM'-'dd HH':'mm':'ss");
-            segmentElement.AppendChild(timecodeElement);
+            var onAirDateElement = document.CreateElement("onair_date");
+            onAirDateElement.InnerText = clipOnAirDate.ToString("yyyy'-'MM'-'dd HH':'mm':'ss");
+            segmentElement.AppendChild(onAirDateElement);
 
-            var secondsElement = document.CreateElement("start_time");
-            secondsElement.InnerText = segment.StartSecond.ToString();
-            segmentElement.AppendChild(secondsElement);
+            var startTimeElement = document.CreateElement("start_time");
+            startTimeElement.InnerText = segment.StartSecond.ToString();
+            segmentElement.AppendChild(startTimeElement);
 
             var endTimeElement = document.CreateElement("end_time");
             endTimeElement.InnerText = segment.EndSecond.ToString();
@@ -156,9 +156,9 @@ namespace MvePublicService
             segmentIdElement.InnerText = keyword.SegmentId.ToString();
             keywordElement.AppendChild(segmentIdElement);
 
-            var keywordElement1 = document.CreateElement("keyword");
-            keywordElement1.InnerText = keyword.KeywordString;
-            keywordElement.AppendChild(keywordElement1);
+            var keywordTextElement = document.CreateElement("keyword");
+            keywordTextElement.InnerText = keyword.KeywordString;
+            keywordElement.AppendChild(keywordTextElement);
 
             return keywordElement;
         } 

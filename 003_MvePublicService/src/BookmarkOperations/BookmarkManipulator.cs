@@ -40,7 +40,7 @@ namespace MvePublicService.BookmarkOperations
             // One command and reader serve the first query only; later lookups go through the
             // loaders, which open their own commands on the same connection.
             SqlCommand command = new SqlCommand();
-            SqlDataReader clipReader = null;
+            SqlDataReader bookmarkReader = null;
             command.CommandTimeout = 60;
 
             //Lists of our timeline objects that we will fill and eventually turn into XML.
@@ -63,21 +63,21 @@ namespace MvePublicService.BookmarkOperations
                 command.CommandText = "GetBookmarksByUserId";
                 command.Parameters.Add("userId", SqlDbType.Int).Value = userDbId;
 
-                clipReader = command.ExecuteReader();
+                bookmarkReader = command.ExecuteReader();
 
                 //If we have rows of data, marshal them into the object.
-                if (clipReader.HasRows)
+                if (bookmarkReader.HasRows)
                 {
                     // Column order from GetBookmarksByUserId is segmentId, userId, clipId, id;
                     // clipId is read but not stored.
-                    while (clipReader.Read())
+                    while (bookmarkReader.Read())
                     {
                         //segmentId, userId, clipId, id
                         bookmarkList.Add(new Bookmark
                         {
-                            Id = clipReader.GetInt32(3),
-                            SegmentId = clipReader.GetInt32(0),
-                            UserId = clipReader.GetInt32(1)
+                            Id = bookmarkReader.GetInt32(3),
+                            SegmentId = bookmarkReader.GetInt32(0),
+                            UserId = bookmarkReader.GetInt32(1)
                         });
                     }
                 }
@@ -87,8 +87,8 @@ namespace MvePublicService.BookmarkOperations
                 // The reader must be closed before the loaders run, since a connection without
                 // MARS allows only one open reader at a time. The finally block closes it again,
                 // which is harmless.
-                clipReader.Close();
-                clipReader.Dispose();
+                bookmarkReader.Close();
+                bookmarkReader.Dispose();
                 
                 //Get the segments associated with our bookmarks.
                 foreach (Bookmark bookmark in bookmarkList)
@@ -168,10 +168,10 @@ namespace MvePublicService.BookmarkOperations
                 //Free our resources.
                 command.Dispose();
 
-                if (clipReader != null)
+                if (bookmarkReader != null)
                 {
-                    clipReader.Close();
-                    clipReader.Dispose();
+                    bookmarkReader.Close();
+                    bookmarkReader.Dispose();
                 }
             }
 
@@ -197,7 +197,7 @@ namespace MvePublicService.BookmarkOperations
             SqlCommand command = new SqlCommand();
             command.CommandTimeout = 60;
 
-            Boolean addationIsSuccessful = false;
+            Boolean additionIsSuccessful = false;
 
             try
             {
@@ -219,27 +219,27 @@ namespace MvePublicService.BookmarkOperations
                 Int32 returnResult = (Int32)returnValueParameter.Value;
                 if (returnResult == 0)
                 {
-                    addationIsSuccessful = true;
+                    additionIsSuccessful = true;
                 }
             }
             catch (InvalidOperationException ioe)
             {
                 //Log error and return false.
                 ErrorHandler.LogMessage(ioe.Message, false);
-                addationIsSuccessful = false;
+                additionIsSuccessful = false;
             }
             catch (InvalidCastException ice)
             {
                 //Log error and return false.
                 ErrorHandler.LogMessage(ice.Message, false);
-                addationIsSuccessful = false;
+                additionIsSuccessful = false;
             }
             finally
             {
                 //Free our resources.
                 command.Dispose();
             }
-            return addationIsSuccessful;
+            return additionIsSuccessful;
         } 
         #endregion
 

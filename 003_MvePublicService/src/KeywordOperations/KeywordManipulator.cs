@@ -78,11 +78,10 @@ namespace MvePublicService.KeywordOperations
                 }
 
                 var segmentList = new List<Segment>();
-                var segmentIds = new List<int>();
 
                 // This returns null on a database error. The foreach then throws
                 // NullReferenceException, which is caught and yields the empty result.
-                segmentIds = SearchOperations.SearchSegmentIdsByKeyword(userDbId, keywordToMatch, connection);
+                var segmentIds = SearchOperations.SearchSegmentIdsByKeyword(userDbId, keywordToMatch, connection);
 
                 foreach (var segmentId in segmentIds)
                 {

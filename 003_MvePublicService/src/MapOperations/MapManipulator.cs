@@ -28,8 +28,7 @@ namespace MvePublicService.MapOperations
         internal static String GetUsersMap(Int32 userDbId, SqlConnection connection)
         {
             SqlCommand command = new SqlCommand();
-            // Named clipReader like the other loaders, but it reads the map column.
-            SqlDataReader clipReader = null;
+            SqlDataReader mapReader = null;
             command.CommandTimeout = 60;
 
             String map = String.Empty;
@@ -42,14 +41,14 @@ namespace MvePublicService.MapOperations
 
                 // Only the first row's first column is used; if the procedure returns several
                 // maps, the first one is taken.
-                clipReader = command.ExecuteReader();
+                mapReader = command.ExecuteReader();
 
                 //If we have rows of data, marshal them into the object.
-                if (clipReader.HasRows)
+                if (mapReader.HasRows)
                 {
-                    clipReader.Read();
+                    mapReader.Read();
                     //map
-                    map = clipReader.GetString(0);
+                    map = mapReader.GetString(0);
                 }
             }
             catch (NullReferenceException nre)
@@ -83,10 +82,10 @@ namespace MvePublicService.MapOperations
 
                 // The reader is null when ExecuteReader threw, so this check avoids a second
                 // exception.
-                if (clipReader != null)
+                if (mapReader != null)
                 {
-                    clipReader.Close();
-                    clipReader.Dispose();
+                    mapReader.Close();
+                    mapReader.Dispose();
                 }
             }
             return map;

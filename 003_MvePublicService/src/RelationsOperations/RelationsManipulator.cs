@@ -169,7 +169,6 @@ namespace MvePublicService.RelationsOperations
             // Segments that fail to load are skipped. Each segment gets its own "clip" wrapper, so
             // two segments from the same clip produce two clip elements.
             var segmentList = new List<Segment>();
-            var segmentIds = new List<int>();
 
             XmlDocument document = null;
             XmlElement dataRootElement = XmlConstructor.FormatResponseDocument(ref document);
@@ -181,7 +180,7 @@ namespace MvePublicService.RelationsOperations
 
             try
             {
-                segmentIds = RelationLoader.FindRelatedSegmentIdsInDatabase(segmentId, connection);
+                var segmentIds = RelationLoader.FindRelatedSegmentIdsInDatabase(segmentId, connection);
 
                 foreach (var relatedSegmentId in segmentIds)
                 {
