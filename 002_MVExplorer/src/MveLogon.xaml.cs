@@ -66,7 +66,7 @@ namespace MVExplorer
             fadeOutAnimation = (DoubleAnimation)Resources["FadeOutAnimation"];
             // The fade-out's completion closes the window and raises FadeOuted. The fade-in has no
             // completion handler.
-            fadeOutAnimation.Completed += new EventHandler(fadeInAnimation_Completed);
+            fadeOutAnimation.Completed += new EventHandler(fadeOutAnimation_Completed);
             fadeInNumpadAnimation = (DoubleAnimation)Resources["FadeInNumpadAnimation"];
             fadeOutNumpadAnimation = (DoubleAnimation)Resources["FadeOutNumpadAnimation"];
             fadeOutNumpadAnimation.Completed += new EventHandler(fadeOutNumpadAnimation_Completed);
@@ -112,7 +112,7 @@ namespace MVExplorer
         {
             // If a caller sets UserName before showing the window, focus goes to the password box,
             // which in turn shows the number pad.
-            if ((string)textUserName.Text == "")
+            if (textUserName.Text == "")
             {
                 textUserName.Focus();
             }
@@ -158,10 +158,9 @@ namespace MVExplorer
         void textUserName_GotFocus(object sender, RoutedEventArgs e)
         {
             //IMEを常にオフにする
-            System.Windows.Input.InputMethod imeKeyboad = System.Windows.Input.InputMethod.Current;
             // This is reapplied on every focus, so the user name is typed with the IME off each
             // time.
-            imeKeyboad.ImeState = System.Windows.Input.InputMethodState.Off;
+            InputMethod.Current.ImeState = InputMethodState.Off;
         }
 
         /// <summary>
@@ -206,7 +205,7 @@ namespace MVExplorer
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void fadeInAnimation_Completed(object sender, EventArgs e)
+        void fadeOutAnimation_Completed(object sender, EventArgs e)
         {
             // The window is closed before FadeOuted is raised, so handlers see it closed.
             Close();

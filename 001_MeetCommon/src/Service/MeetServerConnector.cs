@@ -545,8 +545,7 @@ namespace MeetCommon.Service
         /// </summary>
         private Exception GetNetworkOperationException(string Message, string Title, Exception InnerException)
         {
-            MVENetworkOperationException mveNetworkOpEx = new MVENetworkOperationException(Title + "\n\n" + Message, InnerException);
-            return mveNetworkOpEx;
+            return new MVENetworkOperationException(Title + "\n\n" + Message, InnerException);
         }
 
         /// <summary>

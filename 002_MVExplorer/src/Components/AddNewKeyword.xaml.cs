@@ -30,8 +30,7 @@ namespace MVExplorer.Components
             // Enables the input method on the text box each time it gains focus, and switches
             // handwriting on.
             InputMethod.SetIsInputMethodEnabled(textKeyword, true);
-            InputMethod im = InputMethod.Current;
-            im.HandwritingState = InputMethodState.On;
+            InputMethod.Current.HandwritingState = InputMethodState.On;
         }
 
         void AddNewKeyword_Loaded(object sender, RoutedEventArgs e)

@@ -165,7 +165,6 @@ namespace MVExplorer.Shapes
         /// <param name="e">引数</param>
         private void tb_LostFocus(object sender, RoutedEventArgs e)
         {
-            TextBox tb = sender as TextBox;
         }
     }
 }
